@@ -450,8 +450,8 @@ public class GameManager : MonoBehaviour
                 allBusStops[7].SetBusStop(STOPTYPE.BOTH);
                 allBusStops[8].SetBusStop(STOPTYPE.BOTH);
                 allBusStops[9].SetBusStop(STOPTYPE.BOTH);
-                // This level skips stops 10 and 11 as route targets. The final target is stop 12,
-                // even though passengers still alight at stop 10.
+                allBusStops[10].SetBusStop(STOPTYPE.BOTH);
+                // This level skips stop 11 as a route target. The final target is stop 12.
                 allBusStops[12].SetBusStop(STOPTYPE.DESTINATION);
                 allBusStops[12].isThisLevelCompletePoint = true;
                 SpawnPassengersAtBusStop(1, allBusStops[0], allBusStops[2], 20);
@@ -539,11 +539,10 @@ public class GameManager : MonoBehaviour
                             break;
                         }
                         allBusStops[stationindex].SetBusStop(STOPTYPE.PICKUPPOINT);
-                        // The alighting stop is the loop counter plus 2, capped at the chosen
-                        // final stop. It is counted from index 0, not from startStation. Example:
-                        // i = 20 with final stop 17 gives 17.
-                        int dstindex = i + 2;
-                        if (i + 2 > destinationStop)
+                        // The alighting stop is the boarding stop plus 2, capped at the chosen
+                        // final stop. Example: stop 16 with final stop 17 gives 17.
+                        int dstindex = stationindex + 2;
+                        if (stationindex + 2 > destinationStop)
                         {
                             dstindex = destinationStop;
                         }
@@ -551,9 +550,10 @@ public class GameManager : MonoBehaviour
                         currentDestinations.Add(new TargetDestination(allBusStops[stationindex].transform));
                     }
                 }
-                // The final stop is set as the destination but is never added to
-                // currentDestinations.
+                // The final stop is the last route target and the completion point.
                 allBusStops[destinationStop].SetBusStop(STOPTYPE.DESTINATION);
+                allBusStops[destinationStop].isThisLevelCompletePoint = true;
+                currentDestinations.Add(new TargetDestination(allBusStops[destinationStop].transform));
                 break;
         }
         // Needs at least one route target. An empty list, for example when every candidate stop
@@ -667,13 +667,14 @@ public class GameManager : MonoBehaviour
     }                                                           //SpawnPassengers
 
     /// <summary>
-    /// Only the destination is changed. The fare argument is not applied.
+    /// Changes an active passenger's destination and fare.
     /// </summary>
     public void SetPassengerDestination(int passengerid, BusStop destination, int fair)
     {
         if (passengersPool[passengerid].gameObject.activeSelf)
         {
             passengersPool[passengerid].destination = destination;
+            passengersPool[passengerid].payableFair = fair;
         }
         else
         {
@@ -782,9 +783,14 @@ public class GameManager : MonoBehaviour
             {
                 passengersPool[pid].gameObject.SetActive(true);
                 int randomSpawnPoint = Random.Range(0, busstop.passengerSpawnPoints.Length);
+                // Once every spot is taken, later passengers share them.
+                if (spawnedAt.Count == busstop.passengerSpawnPoints.Length)
+                {
+                    spawnedAt.Clear();
+                }
                 while (spawnedAt.Contains(randomSpawnPoint))
                 {
-                    randomSpawnPoint = Random.Range(0, busstop.passengerSpawnPoints.Length - 1);
+                    randomSpawnPoint = Random.Range(0, busstop.passengerSpawnPoints.Length);
                 }
                 // As with boarding, spawn points 0 to 2 are the sitting spots. The flag passed to
                 // GetOutOfVehicle follows that split.
