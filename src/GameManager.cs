@@ -552,6 +552,15 @@ public class GameManager : MonoBehaviour
                 }
                 // The final stop is the last route target and the completion point.
                 allBusStops[destinationStop].SetBusStop(STOPTYPE.DESTINATION);
+                // Passengers bound for a stop off the route (a skipped final-stop candidate, or one
+                // past the last pickup) ride to the final stop instead.
+                for (int i = 0; i < passengersPool.Length; i++)
+                {
+                    if (passengersPool[i].gameObject.activeSelf && passengersPool[i].destination.stopType == STOPTYPE.NONE)
+                    {
+                        SetPassengerDestination(i, allBusStops[destinationStop], passengersPool[i].payableFair);
+                    }
+                }
                 allBusStops[destinationStop].isThisLevelCompletePoint = true;
                 currentDestinations.Add(new TargetDestination(allBusStops[destinationStop].transform));
                 break;
@@ -628,7 +637,7 @@ public class GameManager : MonoBehaviour
             // call share a point. Points used by earlier calls are not tracked.
             while (spawnedIndexes.Contains(randomSpawnPoint))
             {
-                randomSpawnPoint = Random.Range(0, startpoint.passengerSpawnPoints.Length - 1);
+                randomSpawnPoint = Random.Range(0, startpoint.passengerSpawnPoints.Length);
             }
             // Only inactive pool entries are reused. Active ones are waiting, and deactivated ones
             // include passengers riding the bus.

@@ -96,7 +96,7 @@ public class GameTests
             {
                 int from = Index(manager, passenger.startPoint);
                 Assert.Equal(10, passenger.payableFair);
-                Assert.Equal(from + 2 > finalIndex ? finalIndex : from + 2, Index(manager, passenger.destination));
+                Assert.Equal(from + 2 > finalIndex || !pickups.Contains(from + 2) ? finalIndex : from + 2, Index(manager, passenger.destination));
             }
         }
     }
@@ -158,6 +158,23 @@ public class GameTests
 
         Assert.True(Task.Run(() => GameScene.DriveToCurrentTarget(manager)).Wait(TimeSpan.FromSeconds(60)));
         Assert.Equal(4, manager.boardedPassengers.Count);
+    }
+
+    [Fact]
+    public void SpawningAsManyPassengersAsSpotsGivesEachItsOwnSpot()
+    {
+        GameManager manager = Load(1);
+        BusStop stop = manager.allBusStops[0];
+
+        Assert.True(Task.Run(() =>
+        {
+            for (int run = 0; run < 20; run++)
+            {
+                manager.SpawnPassengersAtBusStop(10, stop, manager.allBusStops[1], 20);
+                Assert.Equal(10, Waiting(manager).Select(p => p.transform.position.x).Distinct().Count());
+                Array.ForEach(manager.passengersPool, p => p.gameObject.SetActive(false));
+            }
+        }).Wait(TimeSpan.FromSeconds(10)));
     }
 
     [Fact]
