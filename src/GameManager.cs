@@ -602,7 +602,13 @@ public class GameManager : MonoBehaviour
     }
     void ShowLevelCompletePopUp()
     {
-        // Controls are disabled again in case something re-enabled them during the delay.
+        // Riders still stepping off at the final stop are paid first, so the bonus holds their fares.
+        if (boardedPassengers.Count > 0)
+        {
+            Invoke("ShowLevelCompletePopUp", 0.5f);
+            return;
+        }
+        // Controls are disabled again, since the drop-off re-enables them when it ends.
         UpdateVehicleControls(false);
         float timetaken = levelEndTime - levelStartTime;
         // timetaken is truncated to whole seconds. levelbonus is the fares and tips collected

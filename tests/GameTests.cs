@@ -195,6 +195,18 @@ public class GameTests
         Assert.True(manager.levelCompletePopup.gameObject.activeSelf);
         Assert.Equal(TimeSpan.FromSeconds(seconds).ToString(@"mm\:ss"), manager.levelCompletePopup.timeText.text);
         Assert.False(manager.playerVehicle.canControl);
+
+        // More riders at the final stop than step off in six seconds: the popup waits for all of them.
+        manager = Load(1);
+        manager.StartCurrentLevel();
+        manager.SpawnPassengersAtBusStop(10, manager.allBusStops[1], manager.allBusStops[2], 20);
+        int total = Waiting(manager).Sum(p => p.payableFair + p.myTip);
+        for (int stop = 0; stop < 3; stop++)
+        {
+            GameScene.DriveToCurrentTarget(manager);
+        }
+        Assert.Equal(total.ToString(), manager.levelCompletePopup.bonusText.text);
+        Assert.False(manager.playerVehicle.canControl);
     }
 
     [Fact]
