@@ -194,17 +194,17 @@ public class GameManager : MonoBehaviour
         // entry added below becomes the first target.
         currentDestinations.Clear();
         currentTargetIndex = 0;
-        int currnetlevel = PlayerPrefs.GetInt("currentlevel", 1);
+        int currentlevel = PlayerPrefs.GetInt("currentlevel", 1);
         // Levels 1 to 10 are fixed layouts. Each one places the bus at the spawn transform for its
         // level, marks the first stop as pickup-only, marks the last stop as the completion point,
         // and lists every stop in driving order as route targets.
-        switch (currnetlevel)
+        switch (currentlevel)
         {
             case 1:
                 // Level n uses spawn transform n - 1, so playerVehiclesDefaultPositions needs at
                 // least 10 entries for the scripted levels.
-                playerVehicle.transform.position = playerVehiclesDefaultPositions[currnetlevel - 1].position;
-                playerVehicle.transform.rotation = playerVehiclesDefaultPositions[currnetlevel - 1].rotation;
+                playerVehicle.transform.position = playerVehiclesDefaultPositions[currentlevel - 1].position;
+                playerVehicle.transform.rotation = playerVehiclesDefaultPositions[currentlevel - 1].rotation;
                 allBusStops[0].SetBusStop(STOPTYPE.PICKUPPOINT);
                 allBusStops[1].SetBusStop(STOPTYPE.BOTH);
                 allBusStops[2].SetBusStop(STOPTYPE.DESTINATION);
@@ -218,8 +218,8 @@ public class GameManager : MonoBehaviour
                 currentDestinations.Add(new TargetDestination(allBusStops[2].transform));
                 break;
             case 2:
-                playerVehicle.transform.position = playerVehiclesDefaultPositions[currnetlevel - 1].position;
-                playerVehicle.transform.rotation = playerVehiclesDefaultPositions[currnetlevel - 1].rotation;
+                playerVehicle.transform.position = playerVehiclesDefaultPositions[currentlevel - 1].position;
+                playerVehicle.transform.rotation = playerVehiclesDefaultPositions[currentlevel - 1].rotation;
                 allBusStops[1].SetBusStop(STOPTYPE.BOTH);
                 allBusStops[0].SetBusStop(STOPTYPE.PICKUPPOINT);
                 allBusStops[2].SetBusStop(STOPTYPE.BOTH);
@@ -235,8 +235,8 @@ public class GameManager : MonoBehaviour
                 currentDestinations.Add(new TargetDestination(allBusStops[3].transform));
                 break;
             case 3:
-                playerVehicle.transform.position = playerVehiclesDefaultPositions[currnetlevel - 1].position;
-                playerVehicle.transform.rotation = playerVehiclesDefaultPositions[currnetlevel - 1].rotation;
+                playerVehicle.transform.position = playerVehiclesDefaultPositions[currentlevel - 1].position;
+                playerVehicle.transform.rotation = playerVehiclesDefaultPositions[currentlevel - 1].rotation;
                 allBusStops[0].SetBusStop(STOPTYPE.PICKUPPOINT);
                 allBusStops[1].SetBusStop(STOPTYPE.BOTH);
                 allBusStops[2].SetBusStop(STOPTYPE.BOTH);
@@ -255,8 +255,8 @@ public class GameManager : MonoBehaviour
                 currentDestinations.Add(new TargetDestination(allBusStops[4].transform));
                 break;
             case 4:
-                playerVehicle.transform.position = playerVehiclesDefaultPositions[currnetlevel - 1].position;
-                playerVehicle.transform.rotation = playerVehiclesDefaultPositions[currnetlevel - 1].rotation;
+                playerVehicle.transform.position = playerVehiclesDefaultPositions[currentlevel - 1].position;
+                playerVehicle.transform.rotation = playerVehiclesDefaultPositions[currentlevel - 1].rotation;
                 allBusStops[0].SetBusStop(STOPTYPE.PICKUPPOINT);
                 allBusStops[1].SetBusStop(STOPTYPE.BOTH);
                 allBusStops[2].SetBusStop(STOPTYPE.BOTH);
@@ -278,8 +278,8 @@ public class GameManager : MonoBehaviour
                 currentDestinations.Add(new TargetDestination(allBusStops[5].transform));
                 break;
             case 5:
-                playerVehicle.transform.position = playerVehiclesDefaultPositions[currnetlevel - 1].position;
-                playerVehicle.transform.rotation = playerVehiclesDefaultPositions[currnetlevel - 1].rotation;
+                playerVehicle.transform.position = playerVehiclesDefaultPositions[currentlevel - 1].position;
+                playerVehicle.transform.rotation = playerVehiclesDefaultPositions[currentlevel - 1].rotation;
                 allBusStops[0].SetBusStop(STOPTYPE.PICKUPPOINT);
                 allBusStops[1].SetBusStop(STOPTYPE.BOTH);
                 allBusStops[2].SetBusStop(STOPTYPE.BOTH);
@@ -303,8 +303,8 @@ public class GameManager : MonoBehaviour
                 currentDestinations.Add(new TargetDestination(allBusStops[6].transform));
                 break;
             case 6:
-                playerVehicle.transform.position = playerVehiclesDefaultPositions[currnetlevel - 1].position;
-                playerVehicle.transform.rotation = playerVehiclesDefaultPositions[currnetlevel - 1].rotation;
+                playerVehicle.transform.position = playerVehiclesDefaultPositions[currentlevel - 1].position;
+                playerVehicle.transform.rotation = playerVehiclesDefaultPositions[currentlevel - 1].rotation;
                 allBusStops[0].SetBusStop(STOPTYPE.PICKUPPOINT);
                 allBusStops[1].SetBusStop(STOPTYPE.BOTH);
                 allBusStops[2].SetBusStop(STOPTYPE.BOTH);
@@ -333,8 +333,8 @@ public class GameManager : MonoBehaviour
                 currentDestinations.Add(new TargetDestination(allBusStops[7].transform));
                 break;
             case 7:
-                playerVehicle.transform.position = playerVehiclesDefaultPositions[currnetlevel - 1].position;
-                playerVehicle.transform.rotation = playerVehiclesDefaultPositions[currnetlevel - 1].rotation;
+                playerVehicle.transform.position = playerVehiclesDefaultPositions[currentlevel - 1].position;
+                playerVehicle.transform.rotation = playerVehiclesDefaultPositions[currentlevel - 1].rotation;
                 allBusStops[0].SetBusStop(STOPTYPE.PICKUPPOINT);
                 allBusStops[1].SetBusStop(STOPTYPE.BOTH);
                 allBusStops[2].SetBusStop(STOPTYPE.BOTH);
@@ -365,8 +365,8 @@ public class GameManager : MonoBehaviour
                 currentDestinations.Add(new TargetDestination(allBusStops[8].transform));
                 break;
             case 8:
-                playerVehicle.transform.position = playerVehiclesDefaultPositions[currnetlevel - 1].position;
-                playerVehicle.transform.rotation = playerVehiclesDefaultPositions[currnetlevel - 1].rotation;
+                playerVehicle.transform.position = playerVehiclesDefaultPositions[currentlevel - 1].position;
+                playerVehicle.transform.rotation = playerVehiclesDefaultPositions[currentlevel - 1].rotation;
                 allBusStops[0].SetBusStop(STOPTYPE.PICKUPPOINT);
                 allBusStops[1].SetBusStop(STOPTYPE.BOTH);
                 allBusStops[2].SetBusStop(STOPTYPE.BOTH);
@@ -400,8 +400,8 @@ public class GameManager : MonoBehaviour
                 currentDestinations.Add(new TargetDestination(allBusStops[9].transform));
                 break;
             case 9:
-                playerVehicle.transform.position = playerVehiclesDefaultPositions[currnetlevel - 1].position;
-                playerVehicle.transform.rotation = playerVehiclesDefaultPositions[currnetlevel - 1].rotation;
+                playerVehicle.transform.position = playerVehiclesDefaultPositions[currentlevel - 1].position;
+                playerVehicle.transform.rotation = playerVehiclesDefaultPositions[currentlevel - 1].rotation;
                 allBusStops[0].SetBusStop(STOPTYPE.PICKUPPOINT);
                 allBusStops[1].SetBusStop(STOPTYPE.BOTH);
                 allBusStops[2].SetBusStop(STOPTYPE.BOTH);
@@ -438,8 +438,8 @@ public class GameManager : MonoBehaviour
                 currentDestinations.Add(new TargetDestination(allBusStops[10].transform));
                 break;
             case 10:
-                playerVehicle.transform.position = playerVehiclesDefaultPositions[currnetlevel - 1].position;
-                playerVehicle.transform.rotation = playerVehiclesDefaultPositions[currnetlevel - 1].rotation;
+                playerVehicle.transform.position = playerVehiclesDefaultPositions[currentlevel - 1].position;
+                playerVehicle.transform.rotation = playerVehiclesDefaultPositions[currentlevel - 1].rotation;
                 allBusStops[0].SetBusStop(STOPTYPE.PICKUPPOINT);
                 allBusStops[1].SetBusStop(STOPTYPE.BOTH);
                 allBusStops[2].SetBusStop(STOPTYPE.BOTH);
@@ -483,7 +483,7 @@ public class GameManager : MonoBehaviour
         // one of four fixed stops.
         default:
                 int offset = 0;
-                int total_pin_pouints = GetTotalStations(currnetlevel);
+                int totalStations = GetTotalStations(currentlevel);
                 var startStation = Random.Range(0, allBusStops.Length);
                 int toadd = 0;
                  int TotalPassengerstoSpawn = 40;
@@ -491,9 +491,9 @@ public class GameManager : MonoBehaviour
             // Shifts the start back so the run of stops fits inside allBusStops. Example: 30
             // stops, start 25 and 11 stations gives toadd 6 and start 19, which covers stops 19 to
             // 29.
-            if (total_pin_pouints + startStation >= allBusStops.Length)
+            if (totalStations + startStation >= allBusStops.Length)
                 {
-                    toadd = (total_pin_pouints + startStation) - allBusStops.Length;
+                    toadd = (totalStations + startStation) - allBusStops.Length;
                 }
                 startStation = startStation - toadd;
                 // Random levels pick any spawn transform, not the one tied to the level number.
@@ -521,7 +521,7 @@ public class GameManager : MonoBehaviour
                 {
                     destinationStop = 17;
                 }
-                for (int i = 0; i < total_pin_pouints; i++)
+                for (int i = 0; i < totalStations; i++)
                 {
                     int stationindex = startStation + i;
                     // Stops 15, 17, 21 and 28 are the possible final stops, so they are never used
@@ -530,8 +530,8 @@ public class GameManager : MonoBehaviour
                     {
                         // Between 1 and 4 passengers per stop, since the upper bound of the int
                         // overload is exclusive.
-                        int spawnassengers = Random.Range(1, 5);
-                        CurrentSpawn+= spawnassengers;
+                        int spawnPassengers = Random.Range(1, 5);
+                        CurrentSpawn+= spawnPassengers;
                         // The running total is checked after adding this stop's count. The stop
                         // that would push it past 40 gets no passengers, and the route ends at the
                         // stop before it.
@@ -546,7 +546,7 @@ public class GameManager : MonoBehaviour
                         {
                             dstindex = destinationStop;
                         }
-                        SpawnPassengersAtBusStop(spawnassengers, allBusStops[stationindex], allBusStops[dstindex], 10);
+                        SpawnPassengersAtBusStop(spawnPassengers, allBusStops[stationindex], allBusStops[dstindex], 10);
                         currentDestinations.Add(new TargetDestination(allBusStops[stationindex].transform));
                     }
                 }
@@ -594,9 +594,9 @@ public class GameManager : MonoBehaviour
         // The end time is taken now, so the 6 second delay before the popup is not included in
         // timetaken.
         levelEndTime = Time.time;
-        int currnetlevel = PlayerPrefs.GetInt("currentlevel", 1);
-        currnetlevel += 1;
-        PlayerPrefs.SetInt("currentlevel", currnetlevel);
+        int currentlevel = PlayerPrefs.GetInt("currentlevel", 1);
+        currentlevel += 1;
+        PlayerPrefs.SetInt("currentlevel", currentlevel);
         PlayerPrefs.Save();
         Invoke("ShowLevelCompletePopUp", 6.0f);
     }
@@ -632,7 +632,7 @@ public class GameManager : MonoBehaviour
     /// </summary>
     /// <param name="amount">amount = Number Of Passengers</param>
     /// <param name="startpoint">startpoint = Station From Where He will board</param>
-    public void SpawnPassengersAtBusStop(int amount, BusStop startpoint, BusStop destination, int fair)
+    public void SpawnPassengersAtBusStop(int amount, BusStop startpoint, BusStop destination, int fare)
     {
         List<int> spawnedIndexes = new List<int>();
         for (int i = 0; i < amount; i++)
@@ -667,7 +667,7 @@ public class GameManager : MonoBehaviour
             passengersPool[randomPassenger].hasBoarded = false;
             passengersPool[randomPassenger].startPoint = startpoint;
             passengersPool[randomPassenger].destination = destination;
-            passengersPool[randomPassenger].payableFair = fair;
+            passengersPool[randomPassenger].payableFair = fare;
             passengersPool[randomPassenger].gameObject.SetActive(true);
             // The first three spawn points of a stop are the sitting spots, which get the seated
             // idle animation.
@@ -684,12 +684,12 @@ public class GameManager : MonoBehaviour
     /// <summary>
     /// Changes an active passenger's destination and fare.
     /// </summary>
-    public void SetPassengerDestination(int passengerid, BusStop destination, int fair)
+    public void SetPassengerDestination(int passengerid, BusStop destination, int fare)
     {
         if (passengersPool[passengerid].gameObject.activeSelf)
         {
             passengersPool[passengerid].destination = destination;
-            passengersPool[passengerid].payableFair = fair;
+            passengersPool[passengerid].payableFair = fare;
         }
         else
         {
