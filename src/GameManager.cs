@@ -174,7 +174,7 @@ public class GameManager : MonoBehaviour
         {
             allVehicles[i].SetActive(false);
         }
-        allVehicles[vehiclenumber].gameObject.SetActive(true);
+        allVehicles[vehiclenumber].SetActive(true);
         playerVehicle = allVehicles[vehiclenumber].GetComponent<RCC_CarControllerV3>();
         // Points the follow camera at the newly activated vehicle, since the others have just been
         // disabled.
@@ -482,7 +482,6 @@ public class GameManager : MonoBehaviour
         // from a random start, holds at most 40 passengers at fare 10, and its final drop-off is
         // one of four fixed stops.
         default:
-                int offset = 0;
                 int totalStations = GetTotalStations(currentlevel);
                 var startStation = Random.Range(0, allBusStops.Length);
                 int toadd = 0;
@@ -504,7 +503,6 @@ public class GameManager : MonoBehaviour
                 // to 74 gives 21, and everything else (25, 50, and 75 to 99) gives 17. allBusStops
                 // therefore needs more than 28 entries.
                 int destinationStop = Random.Range(0, 100);
-                int maxgobackstation = 10;
                 if (destinationStop < 25)
                 {
                     destinationStop = 15;
@@ -573,13 +571,12 @@ public class GameManager : MonoBehaviour
 
     /// <summary>
     /// Integer division runs before Floor, so the result is level / 10 + 10. Example: level 11
-    /// gives 11, and level 25 gives 12. The initial 4 is always overwritten.
+    /// gives 11, and level 25 gives 12.
     /// </summary>
     int GetTotalStations(int currentlevel)
     {
-        int val = 4;
         float nooflevels = Mathf.Floor(currentlevel / 10);
-        val = (int)nooflevels + 10;
+        int val = (int)nooflevels + 10;
         return val;
     }
 
@@ -827,7 +824,6 @@ public class GameManager : MonoBehaviour
                 passengersPool[pid].PayFair();
             }
         }
-        int totalpassengerboarded = boardedPassengers.Count;
         // Removal happens after the loop, because removing from boardedPassengers while indexing
         // through it above would skip entries.
         for (int i = 0; i < gotOff.Count; i++)

@@ -26,7 +26,6 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         public bool activeSelf { get; private set; } = true;
         public Transform transform { get; }
-        public GameObject gameObject => this;
 
         public GameObject(string name)
         {
